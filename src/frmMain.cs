@@ -735,6 +735,8 @@ namespace GAlert
 		private void cmExit_Click(object sender, EventArgs e)
 		{
 			this.Systray.Icon = null;
+			this.Systray.Dispose();
+			this.Dispose();
 			Application.Exit();
 		}
 
@@ -814,7 +816,7 @@ namespace GAlert
 			this.cboSkins.Items.Clear();
 			for (int i = 0; i < dirs.Length; i++)
 			{
-				this.cboSkins.Items.Add(dirs[i].Substring(dirs[i].LastIndexOf("\\") + 1));
+				this.cboSkins.Items.Add(dirs[i].Substring(dirs[i].LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1));
 				if (this.GetSetting("/settings/popup/@skin") == this.cboSkins.Items[this.cboSkins.Items.Count - 1].ToString())
 					this.cboSkins.SelectedIndex = i;
 			}
@@ -930,14 +932,17 @@ namespace GAlert
 			if(nodes.Count > this.inboxCount)
 			{
 				#region Pop the notifier up
-				this.notifierForm.Hide();
-				this.notifierForm.Show(
-					"New GMail",
-					String.Format("You have ({0}) unread message(s).", nodes.Count),
-					this.delay_showing,
-					this.delay_staying,
-					this.delay_hiding
-					);
+				if (this.show_popup)
+				{
+					this.notifierForm.Hide();
+					this.notifierForm.Show(
+						"New GMail",
+						String.Format("You have ({0}) unread message(s).", nodes.Count),
+						this.delay_showing,
+						this.delay_staying,
+						this.delay_hiding
+						);
+				}
 				this.timSystray.Enabled = true;
 				#endregion
 			}
