@@ -574,18 +574,20 @@ namespace GAlert
 		private void SetRegistry ()
 		{
 			string keyName = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
-			RegistryKey rk = Registry.LocalMachine.OpenSubKey( keyName , true);			
+			RegistryKey rk = Registry.CurrentUser.OpenSubKey( keyName , true);			
 			rk.SetValue("GAlert",Application.ExecutablePath);
+			rk.Close();
 		}
 
 		private void UnSetRegistry ()
 		{
 			string keyName = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
-			RegistryKey rk = Registry.LocalMachine.OpenSubKey( keyName , true);
+			RegistryKey rk = Registry.CurrentUser.OpenSubKey( keyName , true);
 			if (rk.GetValue("GAlert") != null )
 			{
 				rk.DeleteValue("GAlert");
 			}
+			rk.Close();
 		}
 
 		public string GetSetting(string path)
@@ -634,6 +636,8 @@ namespace GAlert
 
 			this.chkStopBlink.Checked = (this.GetSetting("/settings/systray/@stop") == "1" ? true : false);
 			this.txtBlinks.Text = this.GetSetting("/settings/systray/@max");
+			foreach (TextBox box in new TextBox[] { this.txtMinutes, this.txtDelayShowing, this.txtDelayStaying, this.txtDelayHiding, this.txtBlinks })
+				box.Tag = box.Text;
 	
 
 			if (this.chkRunOnStartup.Checked)
@@ -682,6 +686,8 @@ namespace GAlert
 		{
 			this.Hide();
 			this.SaveSettings();
+			this.timCheckGMail.Interval = this.check_interval;
+			this.timCheckGMail.Enabled = this.check_gmail;
 		}
 
 		private void btnCancel_Click(object sender, EventArgs e)
@@ -695,12 +701,14 @@ namespace GAlert
 			{
 				TextBox ctl = (TextBox)sender;
 				int value = Convert.ToInt32(ctl.Text);
-				if (value < 0)
-					ctl.Text = "0";
+				int least = (ctl == this.txtMinutes ? 1 : 0);
+				if (value < least)
+					ctl.Text = least.ToString();
+				ctl.Tag = ctl.Text;
 			}
 			catch
 			{
-				this.LoadSettings();
+				((TextBox)sender).Text = (string)((TextBox)sender).Tag;
 			}
 		}
 		private void btnTestSkin_Click(object sender, EventArgs e)
@@ -858,9 +866,9 @@ namespace GAlert
 				
 				// grab the current version as xml
 				string xml = sr1.ReadToEnd();
+				resp.Close();
 				if (xml.Length > 0)
 					xmlVersionCheck.LoadXml(xml);
-				resp.Close();
 
 				currentVersion = Application.ProductVersion.ToString();
 
@@ -870,8 +878,8 @@ namespace GAlert
 				{
 					// We need to upgrade.
 					frmNewVersion ver = new frmNewVersion(
-						xmlVersionCheck.DocumentElement.SelectSingleNode("software['GAlert']/text").InnerText,
-						xmlVersionCheck.DocumentElement.SelectSingleNode("software['GAlert']/url").InnerText
+						xmlVersionCheck.DocumentElement.SelectSingleNode("software[@name='GAlert']/text").InnerText,
+						xmlVersionCheck.DocumentElement.SelectSingleNode("software[@name='GAlert']/url").InnerText
 						);
 					ver.ShowDialog(this);
 				}
@@ -904,7 +912,7 @@ namespace GAlert
 			{
 				response = this.PollGmail();
 			}
-			catch (WebException ex)
+			catch (Exception ex) when (ex is WebException || ex is XmlException)
 			{
 				if (ex.Message == "The remote server returned an error: (401) Unauthorized.")
 				{
@@ -916,7 +924,7 @@ namespace GAlert
 				else
 				{
 					string message = ex.Message;
-					if (message.Length >= 64)
+					if (message.Length >= 61)
 						message = message.Substring(0, 58);
 					this.Systray.Text = message + "...";
 				}
@@ -943,6 +951,7 @@ namespace GAlert
 						this.delay_hiding
 						);
 				}
+				this.systrayFlash = 0;
 				this.timSystray.Enabled = true;
 				#endregion
 			}
@@ -975,6 +984,7 @@ namespace GAlert
 			HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
 			StreamReader sr1 = new StreamReader(resp.GetResponseStream(), Encoding.GetEncoding(1252));
 			string xml = sr1.ReadToEnd();
+			resp.Close();
 			if (xml.Length > 0)
 			{
 				responseDoc = new XmlDocument();		
@@ -986,11 +996,11 @@ namespace GAlert
 				// Store the new One.
 				this.xmlDoc.DocumentElement.SelectSingleNode("/settings/url[@type='feed']").InnerText = resp.Headers["Location"];
 				this.SaveSettings();
-				resp.Close();
 				// Try again
 				return this.PollGmail(resp.Headers["Location"]);
 			}
-			resp.Close();
+			else
+				throw new WebException(String.Format("The remote server returned no feed: ({0}) {1}.", (int)resp.StatusCode, resp.StatusDescription));
 			return responseDoc;
 		}
 		#endregion

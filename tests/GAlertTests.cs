@@ -208,13 +208,34 @@ namespace GAlert.Tests
 		}
 
 		[Test]
-		public void NoServerShowsTheErrorInTheTray()
+		public void FeedErrorsShowInTheTray()
 		{
 			Setting("8025/mail/feed/atom", "1/mail/feed/atom");
 			this.LogIn();
 			WebException error = Assert.Throws<WebException>(() => WebRequest.Create("http://localhost:1/mail/feed/atom").GetResponse());
 			Assert.That(this.Systray.Text, Is.EqualTo(error.Message + "...").And.Length.LessThan(64));
 			Assert.That(this.main.credentials, Is.Not.Null);
+
+			// A feed URL that answers no feed: a redirect, a 63-character error, a page that isn't XML.
+			HttpListener site = new HttpListener();
+			site.Prefixes.Add("http://localhost:8026/");
+			site.Start();
+			Setting("1/mail/feed/atom", "8026/");
+			this.main.ReloadSettings();
+			foreach (int status in new int[] { 302, 503, 200 })
+			{
+				site.BeginGetContext(delegate(IAsyncResult result)
+				{
+					HttpListenerResponse answer = site.EndGetContext(result).Response;
+					answer.StatusCode = status;
+					byte[] page = System.Text.Encoding.UTF8.GetBytes(status == 200 ? "<html><body>Sign in<br></body></html>" : "");
+					answer.OutputStream.Write(page, 0, page.Length);
+					answer.Close();
+				}, null);
+				Click(this.main, "cmCheckNow_Click");
+				Assert.That(this.Systray.Text, Does.EndWith("...").And.Length.LessThan(64), status.ToString());
+			}
+			site.Close();
 		}
 
 		[Test]
@@ -236,18 +257,23 @@ namespace GAlert.Tests
 			Assert.That(File.ReadAllText(settingsFile), Does.Contain("<gmail_check startup=\"1\" enabled=\"0\" minutes=\"7\" />")
 				.And.Contain("<popup enabled=\"0\" skin=\"Grey\" delay_showing=\"100\" delay_staying=\"200\" delay_hiding=\"300\" />")
 				.And.Contain("<systray stop=\"0\" max=\"4\" />"));
+			System.Windows.Forms.Timer checking = (System.Windows.Forms.Timer)Get(this.main, "timCheckGMail");
+			Assert.That(checking.Interval == 7 * 60 * 1000 && !checking.Enabled, Is.True, "the timer takes the new settings");
 			string run = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
-			Assert.That(Registry.LocalMachine.OpenSubKey(run).GetValue("GAlert"), Is.EqualTo(Application.ExecutablePath));
+			Assert.That(Registry.CurrentUser.OpenSubKey(run).GetValue("GAlert"), Is.EqualTo(Application.ExecutablePath));
 
 			((CheckBox)this.Field("chkRunOnStartup")).Checked = false;
 			Click(this.main, "btnOk_Click");
-			Assert.That(Registry.LocalMachine.OpenSubKey(run).GetValue("GAlert"), Is.Null);
+			Assert.That(Registry.CurrentUser.OpenSubKey(run).GetValue("GAlert"), Is.Null);
 
 			this.Field("txtMinutes").Text = "9";
 			Click(this.main, "btnCancel_Click");
 			Assert.That(this.Field("txtMinutes").Text, Is.EqualTo("7"));
+			this.Field("txtMinutes").Text = "0";
+			Assert.That(this.Field("txtMinutes").Text, Is.EqualTo("1"));
 			this.Field("txtDelayShowing").Text = "abc";
 			Assert.That(this.Field("txtDelayShowing").Text, Is.EqualTo("100"));
+			Assert.That(this.Field("txtMinutes").Text, Is.EqualTo("1"), "other edits stay");
 			this.Field("txtDelayHiding").Text = "-3";
 			Assert.That(this.Field("txtDelayHiding").Text, Is.EqualTo("0"));
 		}
