@@ -966,7 +966,7 @@ namespace GAlert
 			this.inboxCount = nodes.Count;
 
 			// Modify the system tray.
-			this.ctxMenu.MenuItems[0].Text = String.Format ("Goto &Inbox ({0})", this.inboxCount);
+			this.cmInbox.Text = String.Format ("Goto &Inbox ({0})", this.inboxCount);
 			this.Systray.Text = String.Format ("{0} unread message.", this.inboxCount);
 			this.Systray.Icon = (this.inboxCount > 0 ? this.systrayIcon2 : this.systrayIcon1);			
 			#endregion
@@ -991,7 +991,7 @@ namespace GAlert
 				responseDoc.XmlResolver = null;
 				responseDoc.LoadXml(xml);	
 			}
-			else if ((int)resp.StatusCode == 301)
+			else if (resp.StatusCode == HttpStatusCode.MovedPermanently)
 			{
 				// Store the new One.
 				this.xmlDoc.DocumentElement.SelectSingleNode("/settings/url[@type='feed']").InnerText = resp.Headers["Location"];
