@@ -870,7 +870,7 @@ namespace GAlert
 				if (xml.Length > 0)
 					xmlVersionCheck.LoadXml(xml);
 
-				currentVersion = Application.ProductVersion.ToString();
+				currentVersion = Application.ProductVersion;
 
 		
 				// Is this computer running a more recent version?
